@@ -1,5 +1,4 @@
 using Prireto.Common.Core;
-using Prireto.Common.Core.Extensions;
 using Prireto.Integration.OpenWRT.Constants;
 using Prireto.Integration.OpenWRT.Services;
 using Microsoft.Extensions.Logging;

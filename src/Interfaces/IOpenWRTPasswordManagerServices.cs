@@ -1,5 +1,4 @@
 using Prireto.Common.Core;
-using Prireto.Common.Core.Abstractions;
 using Prireto.Integration.OpenWRT.Domain;
 
 namespace Prireto.Integration.OpenWRT.Interfaces

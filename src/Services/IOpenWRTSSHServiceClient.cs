@@ -1,10 +1,10 @@
 using Prireto.Common.Core;
-using Prireto.Common.Core.Extensions;
 using Prireto.Integration.OpenWRT.Constants;
 using Microsoft.Extensions.Logging;
 using Renci.SshNet;
 using Renci.SshNet.Common;
 using Prireto.Integration.OpenWRT.Interfaces;
+using Prireto.Integration.OpenWRT.Domain;
 
 namespace Prireto.Integration.OpenWRT.Services
 {

@@ -1,5 +1,4 @@
 using Prireto.Common.Core;
-using Prireto.Common.Core.Extensions;
 using Prireto.Integration.OpenWRT.Constants;
 using Microsoft.Extensions.Logging;
 using Renci.SshNet;

@@ -1,4 +1,3 @@
-using Prireto.Common.Core.Domain.Enums;
 using Newtonsoft.Json;
 
 namespace Prireto.Integration.OpenWRT.Domain.HttpResponse;
