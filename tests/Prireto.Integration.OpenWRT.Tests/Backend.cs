@@ -10,7 +10,7 @@ namespace Prireto.Integration.OpenWRT.Tests;
 /// The library joined as a back end joins it: settings and VPN connections in files of a fresh
 /// folder, the real password manager, clients and OpenWRTServices.
 /// </summary>
-internal sealed class Backend
+public sealed class Backend
 {
     public readonly OpenWRTPasswordManagerServices PasswordManager;
     public readonly OpenWRTServices Services;
