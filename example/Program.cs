@@ -38,8 +38,25 @@ object result = args[0] switch
     "reboot" => await services.RebootRouterAsync(Arg(1), Arg(2)),
     "syslog" => await services.GetSystemLogAsync(Arg(1), Arg(2)),
     "kernellog" => await services.GetKernelLogAsync(Arg(1), Arg(2)),
+    "detail" => await services.GetRouterDetailAsync(Arg(1), Arg(2)),
+    "statistic" => await services.GetRouterStatisticAsync(args[1..]),
+    "report" => await services.GetRouterReportAsync(Arg(1), Arg(2)),
+    "modem" => await services.GetModemDetailAsync(Arg(1), Arg(2)),
+    "portal" => await services.GetWiFiDetailsAsync(Arg(1), Arg(2)),
+    "files" => await services.GetLandingPageFilesAsync(Arg(1), Arg(2)),
+    "download" => await Download(Arg(1), Arg(2), Arg(3), Arg(4)),
+    "upload" => await services.UploadLandingPageFileAsync(Arg(1), Arg(2), Arg(3), Arg(4)),
     _ => $"unknown job '{args[0]}' (see README.md)"
 };
 
 Console.WriteLine(MTJsonConvert.SerializeJsonObject(result, false, ""));
 return 0;
+
+// Downloads a landing-page file and writes its bytes to a local file.
+async Task<object> Download(string xAuthUser, string host, string path, string localFile)
+{
+    var response = await services.DownloadLandingPageFileAsync(xAuthUser, host, path);
+    if (response.IsSuccess)
+        await File.WriteAllBytesAsync(localFile, response.Value!);
+    return response;
+}

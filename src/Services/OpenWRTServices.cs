@@ -263,10 +263,13 @@ namespace Prireto.Integration.OpenWRT.Services
                 return Response<UbusRouterDetailResponse>.Error("Operation timed out during initialization", nameof(GetRouterDetailAsync));
             }
 
-            (SshClient? client, string? session) = await preliminaryTask;
+            SshClient? client = null;
+            string? session = null;
 
             try
             {
+                // A connection error thrown by preliminaryTask is answered by the catch below.
+                (client, session) = await preliminaryTask;
                 Task<Response<UbusInfoResultDataResponse>> infoTask = _openWRTUbusServicesClient.PostAsync<UbusInfoResultDataResponse>(xAuthUser, host, "system", "info", new { }, session);
                 Task<Response<UbusBoardResultDataResponse>> ubusBoardTask = _openWRTUbusServicesClient.PostAsync<UbusBoardResultDataResponse>(xAuthUser, host, "system", "board", new { }, session);
                 Task<Response<UbusWirelessRadioResponse>> getWirelessDevicesTask = _openWRTUbusServicesClient.PostAsync<UbusWirelessRadioResponse>(xAuthUser, host, "luci-rpc", "getWirelessDevices", new { }, session);
@@ -371,7 +374,7 @@ namespace Prireto.Integration.OpenWRT.Services
                     client?.Dispose();
                 }
 
-                _logger.LogInformation("End GetRouterReportAsync name: " + xAuthUser + " - host: " + host);
+                _logger.LogInformation("End GetRouterDetailAsync name: " + xAuthUser + " - host: " + host);
             }
         }
 
@@ -412,10 +415,13 @@ namespace Prireto.Integration.OpenWRT.Services
                 return Response<UbusRouterReportResponse>.Error("Operation timed out during initialization", nameof(GetRouterReportAsync));
             }
 
-            (SshClient? client, string? session) = await preliminaryTask;
+            SshClient? client = null;
+            string? session = null;
 
             try
             {
+                // A connection error thrown by preliminaryTask is answered by the catch below.
+                (client, session) = await preliminaryTask;
                 Task<Response<UbusInfoResultDataResponse>> infoTask = _openWRTUbusServicesClient.PostAsync<UbusInfoResultDataResponse>(xAuthUser, host, "system", "info", new { }, session);
                 Task<Response<CGIModemDetailsResponse>> modemDetailTask = GetModemDetailAsync(xAuthUser, host, modemIndex: 0, client);
                 Task<Response<CGIModemWiFiDetailsResponse>> wifiDetailTask = GetWiFiDetailsAsync(xAuthUser, host, client);

@@ -1,12 +1,13 @@
 // Stand-in for an OpenWRT router (a device, not rebuilt here): it answers ubus JSON-RPC and
-// cgi-exec over HTTP from its data/ folder and from a uci state held in memory.
+// cgi-exec over HTTP from its data/ folder and from a uci state held in memory; Router.Ssh.cs is
+// its SSH side.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Text.Json.Nodes;
 
 namespace OpenWRTRouter;
 
-public sealed class Router : IAsyncDisposable
+public sealed partial class Router : IAsyncDisposable
 {
     private const int StatusOk = 0, StatusMethodNotFound = 3, StatusNotFound = 4, StatusPermissionDenied = 6;
 
@@ -17,6 +18,7 @@ public sealed class Router : IAsyncDisposable
     public string DataFolder { get; } = Path.Combine(AppContext.BaseDirectory, "data");
     public string Username { get; }
     public string Password { get; }
+    public CancellationToken Stopping => _http!.Lifetime.ApplicationStopping;
 
     private Router()
     {
@@ -24,6 +26,7 @@ public sealed class Router : IAsyncDisposable
         Username = (string)login["username"]!;
         Password = (string)login["password"]!;
         _uci = ReadJson("uci.json").AsObject();
+        LandingPageRoot = CopyOfLandingPages(DataFolder);
     }
 
     public static async Task<Router> StartAsync(IPAddress address)
@@ -37,6 +40,7 @@ public sealed class Router : IAsyncDisposable
         http.MapPost("/cgi-bin/cgi-exec", router.CgiExecAsync);
         await http.StartAsync();
         router._http = http;
+        await router.StartSshAsync(address);
         return router;
     }
 
@@ -44,6 +48,8 @@ public sealed class Router : IAsyncDisposable
     {
         if (_http != null)
             await _http.DisposeAsync();
+        _ssh?.Dispose();
+        Directory.Delete(LandingPageRoot, true);
     }
 
     private JsonNode ReadJson(string name) => JsonNode.Parse(File.ReadAllText(Path.Combine(DataFolder, name)))!;
