@@ -12,6 +12,7 @@ public class UbusJobsTests(RouterFixture fixture)
 {
     private const string Host = RouterFixture.Host;
     private readonly OpenWRTServices _services = fixture.Backend.Services;
+    private readonly OpenWRTUbusServicesClient _ubus = new(NullLoggerFactory.Instance, fixture.Backend.PasswordManager);
 
     private async Task<string?> SsidOf(string section) =>
         (await _services.GetWirelessDevicesAsync("DEFAULT", Host)).Value!.Radio0!.Interfaces!.Single(x => x.Section == section).Config.Ssid;
@@ -34,8 +35,7 @@ public class UbusJobsTests(RouterFixture fixture)
     {
         var ssid = await _services.UpdateSSIDAsync("DEFAULT", Host, "Guest-" + Guid.NewGuid().ToString("N")[..6]);
         var wpa = await _services.UpdateWPAAsync("DEFAULT", Host, "key-of-test-6");
-        var ubus = new OpenWRTUbusServicesClient(NullLoggerFactory.Instance, fixture.Backend.PasswordManager);
-        var wireless = await ubus.PostAsync<string>("DEFAULT", Host, "uci", "get", new { config = "wireless" }, "", false);
+        var wireless = await _ubus.PostAsync<string>("DEFAULT", Host, "uci", "get", new { config = "wireless" }, "", false);
 
         Assert.True(ssid.Value);
         Assert.True(wpa.Value);
@@ -46,11 +46,10 @@ public class UbusJobsTests(RouterFixture fixture)
     [Fact]
     public async Task UpdateWPA_RefusesAKeyUnderEightCharacters_AndLeavesTheRouterAlone()
     {
-        var ubus = new OpenWRTUbusServicesClient(NullLoggerFactory.Instance, fixture.Backend.PasswordManager);
-        var before = await ubus.PostAsync<string>("DEFAULT", Host, "uci", "get", new { config = "wireless" }, "", false);
+        var before = await _ubus.PostAsync<string>("DEFAULT", Host, "uci", "get", new { config = "wireless" }, "", false);
 
         var result = await _services.UpdateWPAAsync("DEFAULT", Host, "abcde");
-        var after = await ubus.PostAsync<string>("DEFAULT", Host, "uci", "get", new { config = "wireless" }, "", false);
+        var after = await _ubus.PostAsync<string>("DEFAULT", Host, "uci", "get", new { config = "wireless" }, "", false);
 
         Assert.False(result.IsSuccess);
         Assert.Equal("The WPA password must be at least 8 characters long", result.Message);
@@ -94,10 +93,9 @@ public class UbusJobsTests(RouterFixture fixture)
     [Fact]
     public async Task RefusedSessionsAndWrongPassword_AreErrors()
     {
-        var ubus = new OpenWRTUbusServicesClient(NullLoggerFactory.Instance, fixture.Backend.PasswordManager);
         var wrongPassword = new Backend(Backend.Settings("VCG", ("DEFAULT", fixture.Router.Username, "wrong")));
 
-        var unknownSession = await ubus.PostAsync<UbusInfoResultDataResponse>("DEFAULT", Host, "system", "info", new { }, "0123456789abcdef0123456789abcdef");
+        var unknownSession = await _ubus.PostAsync<UbusInfoResultDataResponse>("DEFAULT", Host, "system", "info", new { }, "0123456789abcdef0123456789abcdef");
         var cgi = await new OpenWRTCGIServiceClient().PostAsync<string>(Host, "0123456789abcdef0123456789abcdef", "/bin/dmesg -r", false);
         var info = await wrongPassword.Services.GetSystemInfoAsync("DEFAULT", Host);
 
