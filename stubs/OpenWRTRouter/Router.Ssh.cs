@@ -108,12 +108,12 @@ public sealed partial class Router
                 _ => null
             };
             return dataFile is null ? await WriteAsync(stream, $"error: couldn't find modem or SIM '{index}'\n", 1)
-                : await WriteAsync(stream, File.ReadAllText(Path.Combine(DataFolder, dataFile)), 0);
+                : await WriteAsync(stream, ReadData(dataFile), 0);
         }
 
         return argv switch
         {
-            ["ndsctl", "status"] => await WriteAsync(stream, File.ReadAllText(Path.Combine(DataFolder, "ndsctl-status.txt")), 0),
+            ["ndsctl", "status"] => await WriteAsync(stream, ReadData("ndsctl-status.txt"), 0),
             ["ls", string path] => await ListAsync(stream, path),
             ["scp", .., string path] when argv.Contains("-f") => await ScpSendAsync(stream, path),
             ["scp", .., string path] when argv.Contains("-t") => await ScpReceiveAsync(stream, path, argv.Contains("-d")),

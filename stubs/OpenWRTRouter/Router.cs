@@ -52,7 +52,9 @@ public sealed partial class Router : IAsyncDisposable
         Directory.Delete(LandingPageRoot, true);
     }
 
-    private JsonNode ReadJson(string name) => JsonNode.Parse(File.ReadAllText(Path.Combine(DataFolder, name)))!;
+    private string ReadData(string name) => File.ReadAllText(Path.Combine(DataFolder, name));
+
+    private JsonNode ReadJson(string name) => JsonNode.Parse(ReadData(name))!;
 
     /// <summary>
     /// JSON-RPC "call" with params [session, object, method, arguments].
@@ -172,6 +174,6 @@ public sealed partial class Router : IAsyncDisposable
         };
 
         return dataFile is null ? Results.Text("command not found\n", "text/plain", statusCode: StatusCodes.Status404NotFound)
-            : Results.Text(File.ReadAllText(Path.Combine(DataFolder, dataFile)), "text/plain");
+            : Results.Text(ReadData(dataFile), "text/plain");
     }
 }
