@@ -13,7 +13,7 @@ public class OpenWRTCGIServiceClient : IOpenWRTCGIServiceClient
         try
         {
             var baseUrl = GetBaseURL(host);
-            var url = new RestClient(new RestClientOptions(baseUrl));
+            using var url = new RestClient(new RestClientOptions(baseUrl));
             var request = new RestRequest(baseUrl, Method.Post);
             request.AddHeader("Content-Type", "application/x-www-form-urlencoded");
             request.AddParameter("sessionid", sessionId, ParameterType.GetOrPost);

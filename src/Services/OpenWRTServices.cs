@@ -259,6 +259,8 @@ namespace Prireto.Integration.OpenWRT.Services
             if (completedPreliminaryTask != preliminaryTask)
             {
                 cancellationTokenSource.Cancel();
+                // A connection that still completes after the timeout is closed when it does.
+                _ = preliminaryTask.ContinueWith(connection => connection.Result.client?.Dispose(), TaskContinuationOptions.OnlyOnRanToCompletion);
                 _logger.LogError("Operation timed out during initialization (GetConnectedClientAndSessionAsync)");
                 return Response<UbusRouterDetailResponse>.Error("Operation timed out during initialization", nameof(GetRouterDetailAsync));
             }
@@ -411,6 +413,8 @@ namespace Prireto.Integration.OpenWRT.Services
             if (completedPreliminaryTask != preliminaryTask)
             {
                 cancellationTokenSource.Cancel();
+                // A connection that still completes after the timeout is closed when it does.
+                _ = preliminaryTask.ContinueWith(connection => connection.Result.client?.Dispose(), TaskContinuationOptions.OnlyOnRanToCompletion);
                 _logger.LogError("Operation timed out during initialization (GetConnectedClientAndSessionAsync)");
                 return Response<UbusRouterReportResponse>.Error("Operation timed out during initialization", nameof(GetRouterReportAsync));
             }
@@ -568,6 +572,8 @@ namespace Prireto.Integration.OpenWRT.Services
                 if (completedPreliminaryTask != preliminaryTask)
                 {
                     cancellationTokenSource.Cancel();
+                    // A client created after the timeout is closed when it is, unless it is borrowed.
+                    _ = preliminaryTask.ContinueWith(connection => { if (connection.Result.Item2) connection.Result.Item1?.Dispose(); }, TaskContinuationOptions.OnlyOnRanToCompletion);
                     _logger.LogError("Operation timed out during initialization (GetOrCreateSshClientAsync)");
                     return Response<CGIModemDetailsResponse>.Error("Operation timed out during initialization", nameof(GetModemDetailAsync));
                 }
@@ -728,6 +734,8 @@ namespace Prireto.Integration.OpenWRT.Services
                 if (completedPreliminaryTask != preliminaryTask)
                 {
                     cancellationTokenSource.Cancel();
+                    // A client created after the timeout is closed when it is, unless it is borrowed.
+                    _ = preliminaryTask.ContinueWith(connection => { if (connection.Result.Item2) connection.Result.Item1?.Dispose(); }, TaskContinuationOptions.OnlyOnRanToCompletion);
                     _logger.LogError("Operation timed out during initialization (GetOrCreateSshClientAsync)");
                     return Response<CGIModemWiFiDetailsResponse>.Error("Operation timed out during initialization", nameof(GetWiFiDetailsAsync));
                 }
@@ -944,7 +952,15 @@ namespace Prireto.Integration.OpenWRT.Services
             {
                 ConnectionInfo = { Timeout = TimeSpan.FromSeconds(10) }
             };
-            newClient.Connect();
+            try
+            {
+                newClient.Connect();
+            }
+            catch
+            {
+                newClient.Dispose();
+                throw;
+            }
 
             return (newClient, true);
         }
@@ -1048,8 +1064,9 @@ namespace Prireto.Integration.OpenWRT.Services
             Task<Response<string>> task = Task.Run(async () =>
             {
                 // Single quotes in the path are closed, escaped and reopened (' becomes '\''), so
-                // the folder name reaches ls as a single shell argument.
-                return await _openWRTSSHServiceClient.ExecuteAsync(host, xAuthUser, $"ls '{folderPath.Replace("'", "'\\''")}'");
+                // the folder name reaches ls as a single shell argument. -p marks folders with a
+                // trailing '/'.
+                return await _openWRTSSHServiceClient.ExecuteAsync(host, xAuthUser, $"ls -p '{folderPath.Replace("'", "'\\''")}'");
             }, cancellationToken);
 
             Task completedTask = await Task.WhenAny(task, Task.Delay(Timeout.Infinite, cancellationToken));
@@ -1073,11 +1090,10 @@ namespace Prireto.Integration.OpenWRT.Services
             string[] lines = ubusResult.Value.Split('\n', StringSplitOptions.RemoveEmptyEntries);
             foreach (var line in lines)
             {
-                string fullPath = folderPath + "/" + line;
-                // Entries whose names contain a dot are treated as files. All others are treated
-                // as folders and listed recursively, so a dotless file gets an ls of its own,
-                // which only lists that file's name.
-                if (line.Contains("."))
+                string fullPath = folderPath + "/" + line.TrimEnd('/');
+                // Entries that ls marks with a trailing '/' are folders and are listed
+                // recursively. All others are files.
+                if (!line.EndsWith('/'))
                 {
                     // The root prefix is removed, so paths come back relative. For example,
                     // "/opt/mnp/webfas/htdocs//css/a.css" becomes "/css/a.css".

@@ -40,7 +40,7 @@ public class OpenWRTUbusServicesClient : IOpenWRTUbusServicesClient
                 session = sessionResponse.Value!;
             }
 
-            var client = new RestClient(new RestClientOptions($"http://{host}:{Constants.OpenWRT.UBUS_DEFAULT_PORT}")
+            using var client = new RestClient(new RestClientOptions($"http://{host}:{Constants.OpenWRT.UBUS_DEFAULT_PORT}")
             {
                 Timeout = TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_TIMEOUT)
             });

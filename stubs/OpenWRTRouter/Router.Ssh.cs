@@ -114,7 +114,7 @@ public sealed partial class Router
         return argv switch
         {
             ["ndsctl", "status"] => await WriteAsync(stream, ReadData("ndsctl-status.txt"), 0),
-            ["ls", string path] => await ListAsync(stream, path),
+            ["ls", "-p", string path] => await ListAsync(stream, path),
             ["scp", .., string path] when argv.Contains("-f") => await ScpSendAsync(stream, path),
             ["scp", .., string path] when argv.Contains("-t") => await ScpReceiveAsync(stream, path, argv.Contains("-d")),
             _ => await WriteAsync(stream, $"sh: {argv.FirstOrDefault()}: not found\n", 127)
@@ -133,12 +133,16 @@ public sealed partial class Router
         return local == LandingPageRoot || local.StartsWith(LandingPageRoot + Path.DirectorySeparatorChar) ? local : null;
     }
 
+    /// <summary>
+    /// ls -p of a folder gives its entries' names, one a line, folders with a trailing '/'.
+    /// </summary>
     private async Task<uint> ListAsync(SshStream stream, string path)
     {
         string? local = LocalPath(path);
 
         if (local != null && Directory.Exists(local))
-            return await WriteAsync(stream, string.Concat(Directory.EnumerateFileSystemEntries(local).Select(entry => Path.GetFileName(entry) + "\n").Order(StringComparer.Ordinal)), 0);
+            return await WriteAsync(stream, string.Concat(Directory.EnumerateFileSystemEntries(local)
+                .Select(entry => Path.GetFileName(entry) + (Directory.Exists(entry) ? "/" : "") + "\n").Order(StringComparer.Ordinal)), 0);
 
         return local != null && File.Exists(local) ? await WriteAsync(stream, path + "\n", 0)
             : await WriteAsync(stream, $"ls: {path}: No such file or directory\n", 1);
