@@ -144,8 +144,7 @@ public sealed partial class Router
             return await WriteAsync(stream, string.Concat(Directory.EnumerateFileSystemEntries(local)
                 .Select(entry => Path.GetFileName(entry) + (Directory.Exists(entry) ? "/" : "") + "\n").Order(StringComparer.Ordinal)), 0);
 
-        return local != null && File.Exists(local) ? await WriteAsync(stream, path + "\n", 0)
-            : await WriteAsync(stream, $"ls: {path}: No such file or directory\n", 1);
+        return await WriteAsync(stream, $"ls: {path}: No such file or directory\n", 1);
     }
 
     /// <summary>
