@@ -31,7 +31,9 @@ namespace Prireto.Integration.OpenWRT.Constants
         public const int UBUS_MINIMUM_WPA_CHARACTER = 8;
 
         /// <summary>
-        /// The trailing slash lets file names be appended directly.
+        /// Landing-page files live under this folder. Every relative path a caller passes is
+        /// appended to it, and listed paths have it stripped off again. The trailing slash lets
+        /// file names be appended directly.
         /// </summary>
         public const string LANDING_PAGE_BASE_URL = "/opt/mnp/webfas/htdocs/";
         /// <summary>

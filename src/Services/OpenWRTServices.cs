@@ -23,24 +23,10 @@ namespace Prireto.Integration.OpenWRT.Services
 {
     public class OpenWRTServices : IOpenWRTServices
     {
-        /// <summary>
-        /// Landing-page files live under this folder. Every relative path a caller passes is
-        /// appended to it, and listed paths have it stripped off again.
-        /// </summary>
-        private const string landingpage_endpoint = "/opt/mnp/webfas/htdocs/";
-        private const string modemmngcli_path = "/usr/bin/mmcli";
-        /// <summary>
-        /// UpdateWPAAsync rejects shorter passwords before contacting the router.
-        /// </summary>
-        private const int WIFI_Password_MinimumLength = 8;
         private const string WIFI_Endpoint = "wireless";
         private const string WIFI_WIFINET1 = "wifinet1";
         private const string WIFI_DEFAULTRADIO_0 = "default_radio0";
         private const string OpenNDS_Endpoint = "opennds";
-        private const string UCIMethod = "uci";
-        private const string UCIMETHOD_SUB_SET = "set";
-        private const string UCIMETHOD_SUB_APPLY = "apply";
-        private const string UCIMETHOD_SUB_CONFIRM = "confirm";
 
         private readonly ILogger<OpenWRTServices> _logger;
         private readonly IOpenWRTUbusServicesClient _openWRTUbusServicesClient;
@@ -100,7 +86,7 @@ namespace Prireto.Integration.OpenWRT.Services
         public async Task<Response<UbusInfoResultDataResponse>> GetSystemInfoAsync(string? xAuthUser, string? host)
         {
             // Each call gets its own 20 second budget.
-            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
             CancellationToken cancellationToken = cancellationTokenSource.Token;
 
             Task<Response<UbusInfoResultDataResponse>> task = Task.Run(async () =>
@@ -126,7 +112,7 @@ namespace Prireto.Integration.OpenWRT.Services
 
         public async Task<Response<UbusBoardResultDataResponse>> GetSystemBoardAsync(string? xAuthUser, string? host)
         {
-            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
             CancellationToken cancellationToken = cancellationTokenSource.Token;
 
             Task<Response<UbusBoardResultDataResponse>> task = Task.Run(async () =>
@@ -149,7 +135,7 @@ namespace Prireto.Integration.OpenWRT.Services
 
         public async Task<Response<NetworkInterfaceResultResponse>> GetNetworkInterfaceAsync(string? xAuthUser, string? host)
         {
-            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
             CancellationToken cancellationToken = cancellationTokenSource.Token;
 
             Task<Response<NetworkInterfaceResultResponse>> task = Task.Run(async () =>
@@ -172,7 +158,7 @@ namespace Prireto.Integration.OpenWRT.Services
 
         public async Task<Response<UbusWirelessRadioResponse>> GetWirelessDevicesAsync(string? xAuthUser, string? host)
         {
-            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
             CancellationToken cancellationToken = cancellationTokenSource.Token;
 
             Task<Response<UbusWirelessRadioResponse>> task = Task.Run(async () =>
@@ -239,7 +225,7 @@ namespace Prireto.Integration.OpenWRT.Services
             var response = new UbusRouterDetailResponse();
             response.StartFetchingTime = DateTime.Now;
 
-            using var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+            using var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
             CancellationToken cancellationToken = cancellationTokenSource.Token;
 
             // Connection errors are turned into exceptions so they surface when preliminaryTask is
@@ -302,7 +288,7 @@ namespace Prireto.Integration.OpenWRT.Services
 
                 // Port is always reported as 80, whatever the router actually uses.
                 response.IPAddress = host;
-                response.Port = 80;
+                response.Port = Constants.OpenWRT.UBUS_DEFAULT_PORT;
                 response.IPStatus = pingResult.Value.Online ? "Success" : string.Empty;
                 response.Name = !ubusBoardResponse.IsSuccess ? "Unknown" : ubusBoardResponse?.Value?.BoardName ?? "Unknown";
                 response.Version = !ubusBoardResponse.IsSuccess ? "Unknown" : ubusBoardResponse?.Value?.Release?.Version ?? "Unknown";
@@ -395,7 +381,7 @@ namespace Prireto.Integration.OpenWRT.Services
 
             var response = new UbusRouterReportResponse();
 
-            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
             CancellationToken cancellationToken = cancellationTokenSource.Token;
 
             Task<(SshClient? client, string? session)> preliminaryTask = Task.Run(async () =>
@@ -552,7 +538,7 @@ namespace Prireto.Integration.OpenWRT.Services
         /// </summary>
         public async Task<Response<CGIModemDetailsResponse>> GetModemDetailAsync(string? xAuthUser, string? host, int modemIndex = 0, SshClient? client = null)
         {
-            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
             CancellationToken cancellationToken = cancellationTokenSource.Token;
             var isDisposed = false;
 
@@ -586,10 +572,10 @@ namespace Prireto.Integration.OpenWRT.Services
                 // fills the signal strength.
                 var tasks = new[]
                 {
-                    _openWRTSSHServiceClient.ExecuteAsync(client, $"{modemmngcli_path} -m {modemIndex} --signal-setup=10") ,
-                    _openWRTSSHServiceClient.ExecuteAsync(client, $"{modemmngcli_path} -m {modemIndex} -J --output-json"),
-                    _openWRTSSHServiceClient.ExecuteAsync(client, $"{modemmngcli_path} -i {modemIndex} -J --output-json"),
-                    _openWRTSSHServiceClient.ExecuteAsync(client, $"{modemmngcli_path} -m {modemIndex} --signal-get --output-json")
+                    _openWRTSSHServiceClient.ExecuteAsync(client, $"{Constants.CGI.COMMAND_MMCLI} -m {modemIndex} --signal-setup=10") ,
+                    _openWRTSSHServiceClient.ExecuteAsync(client, $"{Constants.CGI.COMMAND_MMCLI} -m {modemIndex} -J --output-json"),
+                    _openWRTSSHServiceClient.ExecuteAsync(client, $"{Constants.CGI.COMMAND_MMCLI} -i {modemIndex} -J --output-json"),
+                    _openWRTSSHServiceClient.ExecuteAsync(client, $"{Constants.CGI.COMMAND_MMCLI} -m {modemIndex} --signal-get --output-json")
                 };
 
                 Task<Response<string>[]> allTasks = Task.WhenAll(tasks);
@@ -668,7 +654,7 @@ namespace Prireto.Integration.OpenWRT.Services
             {
                 var result = new CGIModemWifiBandwithResponse();
 
-                var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+                var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
                 CancellationToken cancellationToken = cancellationTokenSource.Token;
 
                 Task<Response<string>> task = Task.Run(async () =>
@@ -713,7 +699,7 @@ namespace Prireto.Integration.OpenWRT.Services
         /// </summary>
         public async Task<Response<CGIModemWiFiDetailsResponse>> GetWiFiDetailsAsync(string? xAuthUser, string? host, SshClient? client = null)
         {
-            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
             CancellationToken cancellationToken = cancellationTokenSource.Token;
 
             var isDisposed = false;
@@ -790,7 +776,7 @@ namespace Prireto.Integration.OpenWRT.Services
         {
             try
             {
-                return Response<string[]>.Success(await GetFileListAsync(host, xAuthUser, landingpage_endpoint), string.Empty, nameof(GetLandingPageFilesAsync));
+                return Response<string[]>.Success(await GetFileListAsync(host, xAuthUser, Constants.OpenWRT.LANDING_PAGE_BASE_URL), string.Empty, nameof(GetLandingPageFilesAsync));
             }
             catch (Exception e)
             {
@@ -808,7 +794,7 @@ namespace Prireto.Integration.OpenWRT.Services
                 if (!IsWithinLandingPageFolder(path))
                     return Response<byte[]>.Error("Invalid file path", nameof(DownloadLandingPageFileAsync));
 
-                string remoteFilePath = landingpage_endpoint + path;
+                string remoteFilePath = Constants.OpenWRT.LANDING_PAGE_BASE_URL + path;
                 return await _openWRTSSHServiceClient.DownloadAsync(host, xAuthUser, remoteFilePath);
             }
             catch (Exception e)
@@ -825,7 +811,7 @@ namespace Prireto.Integration.OpenWRT.Services
                 if (!IsWithinLandingPageFolder(remoteFilePath))
                     return Response<bool>.Error("Invalid file path", nameof(UploadLandingPageFileAsync));
 
-                string fileFullPath = landingpage_endpoint + remoteFilePath;
+                string fileFullPath = Constants.OpenWRT.LANDING_PAGE_BASE_URL + remoteFilePath;
                 return await _openWRTSSHServiceClient.UploadAsync(xAuthUser, host, localFilePath, fileFullPath);
             }
             catch (Exception e)
@@ -843,8 +829,8 @@ namespace Prireto.Integration.OpenWRT.Services
             try
             {
                 // A null newWPA throws here, and the catch reports it as an error.
-                if (newWPA.Length < WIFI_Password_MinimumLength)
-                    return Response<bool>.Error($"The WPA password must be at least {WIFI_Password_MinimumLength} characters long", nameof(UpdateWPAAsync));
+                if (newWPA.Length < Constants.OpenWRT.UBUS_MINIMUM_WPA_CHARACTER)
+                    return Response<bool>.Error($"The WPA password must be at least {Constants.OpenWRT.UBUS_MINIMUM_WPA_CHARACTER} characters long", nameof(UpdateWPAAsync));
 
                 var values = new { key = newWPA, encryption = "psk2" };
                 return await UpdateConfigAsync(xAuthUser, host, WIFI_Endpoint, WIFI_WIFINET1, values);
@@ -893,7 +879,7 @@ namespace Prireto.Integration.OpenWRT.Services
             try
             {
                 Response<string> responseSession = await _openWRTUbusServicesClient.GetRPCSessionAsync(xAuthUser, host);
-                Response<bool> responseSetOpenNDS = await _openWRTUbusServicesClient.PostAsync<bool>(xAuthUser, host, UCIMethod, UCIMETHOD_SUB_SET, new
+                Response<bool> responseSetOpenNDS = await _openWRTUbusServicesClient.PostAsync<bool>(xAuthUser, host, Constants.OpenWRT.SERVICENAME_UCI, Constants.OpenWRT.METHOD_SET, new
                 {
                     config = configName,
                     section = section,
@@ -923,12 +909,12 @@ namespace Prireto.Integration.OpenWRT.Services
         /// </summary>
         private async Task<Response<bool>> ApplyConfigChangesAsync(string? xAuthUser, string? host, string? configName, string? sessionToken)
         {
-            Response<bool> applyResult = await _openWRTUbusServicesClient.PostAsync<bool>(xAuthUser, host, UCIMethod, UCIMETHOD_SUB_APPLY, new { config = configName }, sessionToken);
+            Response<bool> applyResult = await _openWRTUbusServicesClient.PostAsync<bool>(xAuthUser, host, Constants.OpenWRT.SERVICENAME_UCI, Constants.OpenWRT.METHOD_APPLY, new { config = configName }, sessionToken);
 
             if (!applyResult.IsSuccess)
                 return applyResult;
 
-            return await _openWRTUbusServicesClient.PostAsync<bool>(xAuthUser, host, UCIMethod, UCIMETHOD_SUB_CONFIRM, new { config = configName }, sessionToken);
+            return await _openWRTUbusServicesClient.PostAsync<bool>(xAuthUser, host, Constants.OpenWRT.SERVICENAME_UCI, Constants.OpenWRT.METHOD_CONFIRM, new { config = configName }, sessionToken);
         }
 
         /// <summary>
@@ -950,7 +936,7 @@ namespace Prireto.Integration.OpenWRT.Services
             // second budget.
             var newClient = new SshClient(host, credentials.Username, credentials.Password)
             {
-                ConnectionInfo = { Timeout = TimeSpan.FromSeconds(10) }
+                ConnectionInfo = { Timeout = TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_TIMEOUT) }
             };
             try
             {
@@ -978,7 +964,7 @@ namespace Prireto.Integration.OpenWRT.Services
 
             var client = new SshClient(host, credentials.Username, credentials.Password)
             {
-                ConnectionInfo = { Timeout = TimeSpan.FromSeconds(10) }
+                ConnectionInfo = { Timeout = TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_TIMEOUT) }
             };
 
             try
@@ -1058,7 +1044,7 @@ namespace Prireto.Integration.OpenWRT.Services
         /// </summary>
         private async Task RecursiveListFilesAsync(string? host, string xAuthUser, string folderPath, List<string> fileList)
         {
-            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+            var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
             CancellationToken cancellationToken = cancellationTokenSource.Token;
 
             Task<Response<string>> task = Task.Run(async () =>
@@ -1097,7 +1083,7 @@ namespace Prireto.Integration.OpenWRT.Services
                 {
                     // The root prefix is removed, so paths come back relative. For example,
                     // "/opt/mnp/webfas/htdocs//css/a.css" becomes "/css/a.css".
-                    fileList.Add(fullPath.Replace(landingpage_endpoint, string.Empty));
+                    fileList.Add(fullPath.Replace(Constants.OpenWRT.LANDING_PAGE_BASE_URL, string.Empty));
                 }
                 else
                 {
@@ -1216,7 +1202,7 @@ namespace Prireto.Integration.OpenWRT.Services
             {
                 var result = new List<string>();
 
-                var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+                var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
                 CancellationToken cancellationToken = cancellationTokenSource.Token;
 
                 Task<Response<string>> task = Task.Run(async () =>
