@@ -13,13 +13,13 @@ public class OpenWRTCGIServiceClient : IOpenWRTCGIServiceClient
         try
         {
             var baseUrl = GetBaseURL(host);
-            using var url = new RestClient(new RestClientOptions(baseUrl));
+            using var client = new RestClient(new RestClientOptions(baseUrl));
             var request = new RestRequest(baseUrl, Method.Post);
             request.AddHeader("Content-Type", "application/x-www-form-urlencoded");
             request.AddParameter("sessionid", sessionId, ParameterType.GetOrPost);
             request.AddParameter("command", command, ParameterType.GetOrPost);
 
-            var response = await url.ExecuteAsync(request);
+            var response = await client.ExecuteAsync(request);
 
             if (response is null)
             {

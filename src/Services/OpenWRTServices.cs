@@ -23,10 +23,10 @@ namespace Prireto.Integration.OpenWRT.Services
 {
     public class OpenWRTServices : IOpenWRTServices
     {
-        private const string WIFI_Endpoint = "wireless";
+        private const string WIFI_CONFIG = "wireless";
         private const string WIFI_WIFINET1 = "wifinet1";
         private const string WIFI_DEFAULTRADIO_0 = "default_radio0";
-        private const string OpenNDS_Endpoint = "opennds";
+        private const string OPENNDS_CONFIG = "opennds";
 
         private readonly ILogger<OpenWRTServices> _logger;
         private readonly IOpenWRTUbusServicesClient _openWRTUbusServicesClient;
@@ -66,14 +66,14 @@ namespace Prireto.Integration.OpenWRT.Services
                 string[] availableVCGs = _settingsProvider.Get().RegisteredUser?
                     .Select(x => x?.XAuthUser).ToArray() ?? Array.Empty<string>();
 
-                List<VPNConnection>? Query = _fortigateServices.LoadConnectionInfo()?.Value?
+                List<VPNConnection>? connections = _fortigateServices.LoadConnectionInfo()?.Value?
                     .Where(x => availableVCGs.Contains(x.XAuthUser, StringComparer.InvariantCultureIgnoreCase))
                     .ToList();
 
                 // Null here means the connection source returned nothing at all, not that no
                 // router matched.
-                return Query == null ? Response<IList<VPNConnection>>.Error("No data found", nameof(GetlistRouterAsync)) :
-                    await Task.FromResult(Response<IList<VPNConnection>>.Success(Query, string.Empty, nameof(GetlistRouterAsync)));
+                return connections == null ? Response<IList<VPNConnection>>.Error("No data found", nameof(GetlistRouterAsync)) :
+                    await Task.FromResult(Response<IList<VPNConnection>>.Success(connections, string.Empty, nameof(GetlistRouterAsync)));
 
             }
             catch (Exception e)
@@ -262,7 +262,7 @@ namespace Prireto.Integration.OpenWRT.Services
                 Task<Response<UbusBoardResultDataResponse>> ubusBoardTask = _openWRTUbusServicesClient.PostAsync<UbusBoardResultDataResponse>(xAuthUser, host, "system", "board", new { }, session);
                 Task<Response<UbusWirelessRadioResponse>> getWirelessDevicesTask = _openWRTUbusServicesClient.PostAsync<UbusWirelessRadioResponse>(xAuthUser, host, "luci-rpc", "getWirelessDevices", new { }, session);
                 // The already connected client is passed in. GetModemDetailAsync and
-                // GetWiFiDetailsAsync see it as connected and return isDisposed false, so they
+                // GetWiFiDetailsAsync see it as connected and return ownsClient false, so they
                 // leave it open. This method closes it in the finally block.
                 Task<Response<CGIModemDetailsResponse>> modemDetailTask = GetModemDetailAsync(xAuthUser, host, modemIndex: 0, client);
                 Task<Response<CGIModemWiFiDetailsResponse>> wifiDetailTask = GetWiFiDetailsAsync(xAuthUser, host, client);
@@ -533,14 +533,14 @@ namespace Prireto.Integration.OpenWRT.Services
 
         /// <summary>
         /// When a connected client is passed in, it is reused and left open. Otherwise a client is
-        /// created here and closed in the finally block. isDisposed records which of the two cases
+        /// created here and closed in the finally block. ownsClient records which of the two cases
         /// applies.
         /// </summary>
         public async Task<Response<CGIModemDetailsResponse>> GetModemDetailAsync(string? xAuthUser, string? host, int modemIndex = 0, SshClient? client = null)
         {
             var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
             CancellationToken cancellationToken = cancellationTokenSource.Token;
-            var isDisposed = false;
+            var ownsClient = false;
 
             try
             {
@@ -549,8 +549,8 @@ namespace Prireto.Integration.OpenWRT.Services
 
                 Task<(SshClient?, bool)> preliminaryTask = Task.Run(async () =>
                 {
-                    (client, isDisposed) = await GetOrCreateSshClientAsync(xAuthUser, host, client);
-                    return (client, isDisposed);
+                    (client, ownsClient) = await GetOrCreateSshClientAsync(xAuthUser, host, client);
+                    return (client, ownsClient);
                 }, cancellationToken);
 
                 Task completedPreliminaryTask = await Task.WhenAny(preliminaryTask, Task.Delay(Timeout.Infinite, cancellationToken));
@@ -564,7 +564,7 @@ namespace Prireto.Integration.OpenWRT.Services
                     return Response<CGIModemDetailsResponse>.Error("Operation timed out during initialization", nameof(GetModemDetailAsync));
                 }
 
-                (client, isDisposed) = await preliminaryTask;
+                (client, ownsClient) = await preliminaryTask;
 
                 // The four mmcli commands run at the same time on one client. The first command's
                 // output is ignored. The second command gives the modem data that must succeed.
@@ -591,8 +591,8 @@ namespace Prireto.Integration.OpenWRT.Services
 
                 _ = tasks[0].Result;
                 Response<string> modemResult = tasks[1].Result;
-                Response<string> simSetupResult = tasks[2].Result;
-                Response<string> modemSignalSetup = tasks[3].Result;
+                Response<string> simResult = tasks[2].Result;
+                Response<string> signalResult = tasks[3].Result;
 
                 // Only the main modem data is required. SIM and signal data are optional and are
                 // added only when present.
@@ -609,14 +609,14 @@ namespace Prireto.Integration.OpenWRT.Services
                 }
 
                 // Optionally update the result data with SIM and signal information
-                if (simSetupResult.IsSuccess && simSetupResult.Value != null && !string.IsNullOrEmpty(simSetupResult.Value))
+                if (simResult.IsSuccess && simResult.Value != null && !string.IsNullOrEmpty(simResult.Value))
                 {
-                    resultData.SIM = MTJsonConvert.DeserializeObject<CGIModemSIMDataResponse>(simSetupResult.Value)?.GetResultData();
+                    resultData.SIM = MTJsonConvert.DeserializeObject<CGIModemSIMDataResponse>(simResult.Value)?.GetResultData();
                 }
 
-                if (modemSignalSetup.IsSuccess && !string.IsNullOrEmpty(modemSignalSetup.Value))
+                if (signalResult.IsSuccess && !string.IsNullOrEmpty(signalResult.Value))
                 {
-                    UpdateSignalStrength(resultData, modemSignalSetup.Value);
+                    UpdateSignalStrength(resultData, signalResult.Value);
                 }
 
                 stopwatch.Stop();
@@ -635,7 +635,7 @@ namespace Prireto.Integration.OpenWRT.Services
             {
                 // Only a client created inside this call is closed here. A client owned by the
                 // caller stays open for its other users.
-                if (client != null && client.IsConnected && isDisposed)
+                if (client != null && client.IsConnected && ownsClient)
                 {
                     client?.Disconnect();
                     client?.Dispose();
@@ -702,7 +702,7 @@ namespace Prireto.Integration.OpenWRT.Services
             var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Constants.OpenWRT.DEFAULT_CANCELLATIONTOKEN_TIMEOUT));
             CancellationToken cancellationToken = cancellationTokenSource.Token;
 
-            var isDisposed = false;
+            var ownsClient = false;
 
             try
             {
@@ -711,8 +711,8 @@ namespace Prireto.Integration.OpenWRT.Services
 
                 Task<(SshClient?, bool)> preliminaryTask = Task.Run(async () =>
                 {
-                    (client, isDisposed) = await GetOrCreateSshClientAsync(xAuthUser, host, client);
-                    return (client, isDisposed);
+                    (client, ownsClient) = await GetOrCreateSshClientAsync(xAuthUser, host, client);
+                    return (client, ownsClient);
                 }, cancellationToken);
 
                 Task completedPreliminaryTask = await Task.WhenAny(preliminaryTask, Task.Delay(Timeout.Infinite, cancellationToken));
@@ -726,7 +726,7 @@ namespace Prireto.Integration.OpenWRT.Services
                     return Response<CGIModemWiFiDetailsResponse>.Error("Operation timed out during initialization", nameof(GetWiFiDetailsAsync));
                 }
 
-                (client, isDisposed) = await preliminaryTask;
+                (client, ownsClient) = await preliminaryTask;
 
                 Task<Response<string>> task = Task.Run(async () =>
                 {
@@ -743,13 +743,13 @@ namespace Prireto.Integration.OpenWRT.Services
                 }
 
                 await task;
-                Response<string> ubusResult = task.Result;
+                Response<string> sshResult = task.Result;
 
-                if (ubusResult.IsSuccess && !string.IsNullOrEmpty(ubusResult.Value))
+                if (sshResult.IsSuccess && !string.IsNullOrEmpty(sshResult.Value))
                 {
                     // ParseWiFiDetails throws when a numeric field is missing or malformed. The
                     // catch below turns that into an error response.
-                    CGIModemWiFiDetailsResponse result = ParseWiFiDetails(ubusResult?.Value ?? "");
+                    CGIModemWiFiDetailsResponse result = ParseWiFiDetails(sshResult?.Value ?? "");
                     stopwatch.Stop();
                     result.TimeElapsed = stopwatch.Elapsed.TotalSeconds.ToString();
                     return Response<CGIModemWiFiDetailsResponse>.Success(result, string.Empty, nameof(GetWiFiDetailsAsync));
@@ -764,7 +764,7 @@ namespace Prireto.Integration.OpenWRT.Services
             }
             finally
             {
-                if (client != null && client.IsConnected && isDisposed)
+                if (client != null && client.IsConnected && ownsClient)
                 {
                     client?.Disconnect();
                     client?.Dispose();
@@ -833,7 +833,7 @@ namespace Prireto.Integration.OpenWRT.Services
                     return Response<bool>.Error($"The WPA password must be at least {Constants.OpenWRT.UBUS_MINIMUM_WPA_CHARACTER} characters long", nameof(UpdateWPAAsync));
 
                 var values = new { key = newWPA, encryption = "psk2" };
-                return await UpdateConfigAsync(xAuthUser, host, WIFI_Endpoint, WIFI_WIFINET1, values);
+                return await UpdateConfigAsync(xAuthUser, host, WIFI_CONFIG, WIFI_WIFINET1, values);
             }
             catch (Exception e)
             {
@@ -848,13 +848,13 @@ namespace Prireto.Integration.OpenWRT.Services
             {
                 // The opennds section name is read from the router first, so the rates are written
                 // to whichever section it actually holds.
-                Response<CGIModemWifiBandwithResponse> currentSSIDConfig = await GetWiFiBandwidthAsync(xAuthUser, host);
+                Response<CGIModemWifiBandwithResponse> bandwidthConfig = await GetWiFiBandwidthAsync(xAuthUser, host);
 
-                if (currentSSIDConfig.Value == null)
+                if (bandwidthConfig.Value == null)
                     return Response<bool>.Error("Failed to retrieve WiFi bandwidth section", nameof(UpdateWifiBandwidthAsync));
 
                 var values = new { uploadrate = uploadRate, downloadrate = downloadRate };
-                return await UpdateConfigAsync(xAuthUser, host, OpenNDS_Endpoint, currentSSIDConfig.Value.SectionName, values);
+                return await UpdateConfigAsync(xAuthUser, host, OPENNDS_CONFIG, bandwidthConfig.Value.SectionName, values);
             }
             catch (Exception e)
             {
@@ -866,7 +866,7 @@ namespace Prireto.Integration.OpenWRT.Services
         public async Task<Response<bool>> UpdateSSIDAsync(string? xAuthUser, string? host, string? newSSID)
         {
             var values = new { ssid = newSSID };
-            return await UpdateConfigAsync(xAuthUser, host, WIFI_Endpoint, WIFI_DEFAULTRADIO_0, values);
+            return await UpdateConfigAsync(xAuthUser, host, WIFI_CONFIG, WIFI_DEFAULTRADIO_0, values);
         }
 
         /// <summary>
@@ -879,14 +879,14 @@ namespace Prireto.Integration.OpenWRT.Services
             try
             {
                 Response<string> responseSession = await _openWRTUbusServicesClient.GetRPCSessionAsync(xAuthUser, host);
-                Response<bool> responseSetOpenNDS = await _openWRTUbusServicesClient.PostAsync<bool>(xAuthUser, host, Constants.OpenWRT.SERVICENAME_UCI, Constants.OpenWRT.METHOD_SET, new
+                Response<bool> setResult = await _openWRTUbusServicesClient.PostAsync<bool>(xAuthUser, host, Constants.OpenWRT.SERVICENAME_UCI, Constants.OpenWRT.METHOD_SET, new
                 {
                     config = configName,
                     section = section,
                     values
                 }, responseSession.Value);
 
-                if (!responseSetOpenNDS.IsSuccess)
+                if (!setResult.IsSuccess)
                     return Response<bool>.Error("Failed to update configuration", nameof(UpdateConfigAsync));
 
                 Response<bool> applyChangesResult = await ApplyConfigChangesAsync(xAuthUser, host, configName, responseSession.Value);
@@ -922,7 +922,7 @@ namespace Prireto.Integration.OpenWRT.Services
         /// therefore must close it. For example, (existing, false) means the client is borrowed.
         /// (new, true) means the client is owned by the caller.
         /// </summary>
-        private async Task<(SshClient client, bool isDisposed)> GetOrCreateSshClientAsync(string? xAuthUser, string? host, SshClient? existingClient = null)
+        private async Task<(SshClient client, bool ownsClient)> GetOrCreateSshClientAsync(string? xAuthUser, string? host, SshClient? existingClient = null)
         {
             if (existingClient != null && existingClient.IsConnected)
                 return (existingClient, false);
@@ -997,9 +997,9 @@ namespace Prireto.Integration.OpenWRT.Services
             return (client: null, null, "Failed to obtain RPC session");
         }
 
-        private async Task<Response<string>> ExecuteSSHCommandAsync(string? host, string? session, string command)
+        private async Task<Response<string>> ExecuteSSHCommandAsync(string? host, string? xAuthUser, string command)
         {
-            return await _openWRTSSHServiceClient.ExecuteAsync(host, session, command);
+            return await _openWRTSSHServiceClient.ExecuteAsync(host, xAuthUser, command);
         }
 
         /// <summary>
@@ -1065,15 +1065,15 @@ namespace Prireto.Integration.OpenWRT.Services
             }
 
             await task;
-            Response<string> ubusResult = task.Result;
+            Response<string> sshResult = task.Result;
 
-            if (!ubusResult.IsSuccess)
+            if (!sshResult.IsSuccess)
                 return;
 
-            if (string.IsNullOrEmpty(ubusResult.Value))
+            if (string.IsNullOrEmpty(sshResult.Value))
                 return;
 
-            string[] lines = ubusResult.Value.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = sshResult.Value.Split('\n', StringSplitOptions.RemoveEmptyEntries);
             foreach (var line in lines)
             {
                 string fullPath = folderPath + "/" + line.TrimEnd('/');
@@ -1120,10 +1120,10 @@ namespace Prireto.Integration.OpenWRT.Services
                 Response<NetworkInterfaceResultResponse> ubusNetInterfaceResult = await ubusNetInterfaceTask;
                 Response<string> ubusPhysicalInterfaceResult = await ubusPhysicalInterfaceTask;
 
-                List<NetworkInterfaceDetailsResponse>? vpnConnection = ubusNetInterfaceResult?.Value?.Interfaces?
+                List<NetworkInterfaceDetailsResponse>? registeredInterfaces = ubusNetInterfaceResult?.Value?.Interfaces?
                     .Where(x => registeredProto.Contains(x.Proto)).ToList() ?? new List<NetworkInterfaceDetailsResponse>();
 
-                foreach (NetworkInterfaceDetailsResponse inter in vpnConnection)
+                foreach (NetworkInterfaceDetailsResponse inter in registeredInterfaces)
                 {
                     var physicalInterface = (!string.IsNullOrEmpty(inter?.L3Device)) ? GetPhysicalInterfaceValues(ubusPhysicalInterfaceResult?.Value, inter?.L3Device) : new UbusNetworkInterfacesResponse();
 
@@ -1143,7 +1143,7 @@ namespace Prireto.Integration.OpenWRT.Services
             }
             catch (Exception e)
             {
-                _logger.LogError(e, "GetNetworkInterfaceAsync -> Error [{errorMessage}]", e.Message);
+                _logger.LogError(e, "GetNetworkInterfacesAsync -> Error [{errorMessage}]", e.Message);
             }
 
             return new List<UbusNetworkInterfacesResponse>();
