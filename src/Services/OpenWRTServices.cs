@@ -308,7 +308,7 @@ namespace Prireto.Integration.OpenWRT.Services
                     response.Online = vpnNetwork.Online;
 
                 if (vpnNetwork != null)
-                    response.VPNUptime = (int)(vpnNetwork?.Uptime ?? 0);
+                    response.VPNUptime = vpnNetwork?.Uptime ?? 0;
 
                 if (modemDetailResponse.IsSuccess && modemDetailResponse?.Value != null)
                 {
@@ -418,7 +418,6 @@ namespace Prireto.Integration.OpenWRT.Services
                 Task<List<UbusNetworkInterfacesResponse>> networkInterfacesTask = GetNetworkInterfacesAsync(xAuthUser, host, session);
 
                 // Wrap the combined task operation to support cancellation
-                Task delayingTask = Task.Delay(Timeout.Infinite, cancellationToken);
                 Task allTasks = Task.WhenAll(infoTask, modemDetailTask, wifiDetailTask, networkInterfacesTask);
 
                 Task completedAllTasks = await Task.WhenAny(allTasks, Task.Delay(Timeout.Infinite, cancellationToken));
@@ -509,7 +508,7 @@ namespace Prireto.Integration.OpenWRT.Services
                 return Response<UbusRouterDetailResponse[]>.Success((await Task.WhenAll(tasks))
                     .Where(data => data.IsSuccess && data.Value != null)
                     .Select(data => data.Value)
-                    .ToList().ToArray(),
+                    .ToArray(),
                     string.Empty, nameof(GetRouterStatisticAsync));
             }
             catch (Exception e)
@@ -1246,7 +1245,7 @@ namespace Prireto.Integration.OpenWRT.Services
         {
             string[] lines = output.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
 
-            var details = new CGIModemWiFiDetailsResponse
+            return new CGIModemWiFiDetailsResponse
             {
                 Version = ExtractValue(lines, "Version:"),
                 Uptime = ExtractValue(lines, "Uptime:"),
@@ -1277,8 +1276,6 @@ namespace Prireto.Integration.OpenWRT.Services
                 WalledGardenFQDNs = ExtractValue(lines, "Walled Garden FQDNs:"),
                 WalledGardenPorts = ExtractValue(lines, "Walled Garden Ports:"),
             };
-
-            return details;
         }
 
         /// <summary>
