@@ -546,7 +546,7 @@ namespace Prireto.Integration.OpenWRT.Services
                 var stopwatch = new Stopwatch();
                 stopwatch.Start();
 
-                Task<(SshClient?, bool)> preliminaryTask = Task.Run(async () =>
+                Task<(SshClient? client, bool ownsClient)> preliminaryTask = Task.Run(async () =>
                 {
                     (client, ownsClient) = await GetOrCreateSshClientAsync(xAuthUser, host, client);
                     return (client, ownsClient);
@@ -558,7 +558,7 @@ namespace Prireto.Integration.OpenWRT.Services
                 {
                     cancellationTokenSource.Cancel();
                     // A client created after the timeout is closed when it is, unless it is borrowed.
-                    _ = preliminaryTask.ContinueWith(connection => { if (connection.Result.Item2) connection.Result.Item1?.Dispose(); }, TaskContinuationOptions.OnlyOnRanToCompletion);
+                    _ = preliminaryTask.ContinueWith(connection => { if (connection.Result.ownsClient) connection.Result.client?.Dispose(); }, TaskContinuationOptions.OnlyOnRanToCompletion);
                     _logger.LogError("Operation timed out during initialization (GetOrCreateSshClientAsync)");
                     return Response<CGIModemDetailsResponse>.Error("Operation timed out during initialization", nameof(GetModemDetailAsync));
                 }
@@ -708,7 +708,7 @@ namespace Prireto.Integration.OpenWRT.Services
                 var stopwatch = new Stopwatch();
                 stopwatch.Start();
 
-                Task<(SshClient?, bool)> preliminaryTask = Task.Run(async () =>
+                Task<(SshClient? client, bool ownsClient)> preliminaryTask = Task.Run(async () =>
                 {
                     (client, ownsClient) = await GetOrCreateSshClientAsync(xAuthUser, host, client);
                     return (client, ownsClient);
@@ -720,7 +720,7 @@ namespace Prireto.Integration.OpenWRT.Services
                 {
                     cancellationTokenSource.Cancel();
                     // A client created after the timeout is closed when it is, unless it is borrowed.
-                    _ = preliminaryTask.ContinueWith(connection => { if (connection.Result.Item2) connection.Result.Item1?.Dispose(); }, TaskContinuationOptions.OnlyOnRanToCompletion);
+                    _ = preliminaryTask.ContinueWith(connection => { if (connection.Result.ownsClient) connection.Result.client?.Dispose(); }, TaskContinuationOptions.OnlyOnRanToCompletion);
                     _logger.LogError("Operation timed out during initialization (GetOrCreateSshClientAsync)");
                     return Response<CGIModemWiFiDetailsResponse>.Error("Operation timed out during initialization", nameof(GetWiFiDetailsAsync));
                 }
